@@ -85,8 +85,7 @@ namespace RD_ViewRender
             foreach (var _file in Directory.GetFiles(FromFolder))
             {
                 string _path = Path.GetFileName(_file);
-                // Suffix checks are case-sensitive, so a name ending in ".RHP" is still copied.
-                if (!_file.EndsWith(".rui") && !_file.EndsWith(".rhp"))
+                if (!_file.EndsWith(".rui", StringComparison.OrdinalIgnoreCase) && !_file.EndsWith(".rhp", StringComparison.OrdinalIgnoreCase))
                 {
                     string _new_path = Path.Combine(ToFolder, _path);
                     // Existing files are never overwritten, so user edits survive loads but

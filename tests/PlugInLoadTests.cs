@@ -24,6 +24,7 @@ namespace RD_ViewRender.Tests
             File.WriteAllText(Path.Combine(root, "plugin", "data.txt"), "bundled");
             File.WriteAllText(Path.Combine(root, "plugin", "sub", "inner.txt"), "inner");
             File.WriteAllText(Path.ChangeExtension(plugIn, "rui"), "toolbar");
+            File.WriteAllText(Path.ChangeExtension(plugIn, "RHP"), "plug-in");
         }
 
         public void Dispose()
