@@ -52,7 +52,8 @@ namespace RD_ViewRender.Tests
         private void SetLocation(string location)
         {
             Load();
-            File.WriteAllText(RegistryValues(), File.ReadAllText(RegistryValues()).Replace(data, location));
+            string values = RegistryValues();
+            File.WriteAllText(values, File.ReadAllText(values).Replace(data, location));
         }
 
         [Fact]
