@@ -44,9 +44,11 @@ namespace RD_ViewRender
                     // Formatting turns a missing Location value into an empty string, which leaves
                     // the default Documents path in place.
                     string data = string.Format("{0}", register.GetValue("Location"));
+                    register.Close();
                     if (!string.IsNullOrEmpty(data))
                     {
                         this._DATA_PATH = data;
+                        Directory.CreateDirectory(this._DATA_PATH);
                     }
                 }
                 string currentPath = Path.GetDirectoryName(this.Assembly.Location);
