@@ -86,10 +86,10 @@ namespace RD_ViewRender
 
             foreach (var _file in Directory.GetFiles(FromFolder))
             {
-                string _path = Path.GetFileName(_file);
+                string _name = Path.GetFileName(_file);
                 if (!_file.EndsWith(".rui", StringComparison.OrdinalIgnoreCase) && !_file.EndsWith(".rhp", StringComparison.OrdinalIgnoreCase))
                 {
-                    string _new_path = Path.Combine(ToFolder, _path);
+                    string _new_path = Path.Combine(ToFolder, _name);
                     // Existing files are never overwritten, so user edits survive loads but
                     // updated bundled files do not replace older copies.
                     if (!File.Exists(_new_path))
